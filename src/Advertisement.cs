@@ -12,6 +12,7 @@ public class Advertisement
 	public Advertisement()
 	{
 		useGDT = true;
+		GDTAd.Instance.CreateInterstitial(GDTAd.RewardPosId);
 	}
 	static Advertisement s_instance = null; 
 	/// <summary>
@@ -37,16 +38,23 @@ public class Advertisement
 
 		
   /// <summary>
-  /// Always reports no ad; RequestAd and ShowAd below never invoke their callbacks.
+  /// Ads come from GDTAd's reward placement. RequestAd reports 0 once an ad is loaded and ShowAd
+  /// calls back when it closes; each call replaces the callback of the one before.
   /// </summary>
   public bool isAdPlayable() {
-		return false;
+		return GDTAd.Instance.IsInterstitalLoaded(GDTAd.RewardPosId);
   }
   public void RequestAd(Action<int> requestAdDelegate = null)
   {
+		GDTAd.Instance.LoadInterstitial(GDTAd.RewardPosId, (errorCode) => {
+			if (requestAdDelegate != null) requestAdDelegate(errorCode);
+		});
   }
   public void ShowAd(Action closeAdDelegate = null)
   {
+		GDTAd.Instance.ShowInterstitial(GDTAd.RewardPosId, () => {
+			if (closeAdDelegate != null) closeAdDelegate();
+		});
   }
 
   #endregion

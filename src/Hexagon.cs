@@ -162,3 +162,70 @@ public struct FractionalHex
         return results;
     }
 }
+
+public struct Orientation
+{
+    public readonly double f0;
+    public readonly double f1;
+    public readonly double f2;
+    public readonly double f3;
+    public readonly double b0;
+    public readonly double b1;
+    public readonly double b2;
+    public readonly double b3;
+
+    /// <summary>
+    /// f is the hex-to-pixel matrix and b its inverse.
+    /// </summary>
+    public Orientation(double f0, double f1, double f2, double f3, double b0, double b1, double b2, double b3)
+    {
+        this.f0 = f0;
+        this.f1 = f1;
+        this.f2 = f2;
+        this.f3 = f3;
+        this.b0 = b0;
+        this.b1 = b1;
+        this.b2 = b2;
+        this.b3 = b3;
+    }
+}
+
+/// <summary>
+/// Maps hexes to points and back. Size is the centre-to-corner distance; y grows upward.
+/// </summary>
+public struct Layout
+{
+    public readonly Orientation orientation;
+    public readonly Point size;
+    public readonly Point origin;
+
+    /// <summary>
+    /// Pointy-top hexes: rows are 1.5 × size apart and each row is shifted half a hex right.
+    /// </summary>
+    public static Orientation pointy = new Orientation(Math.Sqrt(3.0), Math.Sqrt(3.0) / 2.0, 0.0, 3.0 / 2.0, Math.Sqrt(3.0) / 3.0, -1.0 / 3.0, 0.0, 2.0 / 3.0);
+
+    public Layout(Orientation orientation, Point size, Point origin)
+    {
+        this.orientation = orientation;
+        this.size = size;
+        this.origin = origin;
+    }
+
+    public static Point HexToPixel(Layout layout, Hex h)
+    {
+        Orientation M = layout.orientation;
+        double x = (M.f0 * h.q + M.f1 * h.r) * layout.size.x;
+        double y = (M.f2 * h.q + M.f3 * h.r) * layout.size.y;
+        return new Point(x + layout.origin.x, y + layout.origin.y);
+    }
+
+    public static FractionalHex PixelToHex(Layout layout, Point p)
+    {
+        Orientation M = layout.orientation;
+        double x = (p.x - layout.origin.x) / layout.size.x;
+        double y = (p.y - layout.origin.y) / layout.size.y;
+        double q = M.b0 * x + M.b1 * y;
+        double r = M.b2 * x + M.b3 * y;
+        return new FractionalHex(q, r, -q - r);
+    }
+}

@@ -96,6 +96,8 @@ namespace HexFit
 
             DOTween.Init();
 
+            Purchaser.instance.purchaseEvent += PurchaseResult;
+
             // Hex (0,0) is centred half a cell right of x -3.6 and half a cell above the bottom
             // margin.
             hexLayout = new Layout(Layout.pointy, new Point(hexLength, hexLength), new Point(-3.6f + unitWidth * 0.5f, -cameraHalfHeight + unitHeight * 0.5f + bottomMargin));
@@ -124,6 +126,7 @@ namespace HexFit
 
         void OnDestroy()
         {
+            Purchaser.instance.purchaseEvent -= PurchaseResult;
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace UnityEngine.UI
             // constraints are reported but not blocked.
             if (layout != null && layout.constraint != GridLayoutGroup.Constraint.FixedColumnCount)
             {
-                Debug.LogError("[LoopHorizontalScrollRect] unsupported GridLayoutGroup constraint");
+                Debug.LogError("[LoopVerticalScrollRect] unsupported GridLayoutGroup constraint");
             }
         }
 

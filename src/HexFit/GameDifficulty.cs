@@ -1,0 +1,8 @@
+namespace HexFit
+{
+    public enum GameDifficulty
+    {
+        Easy,
+        Hard
+    }
+}
