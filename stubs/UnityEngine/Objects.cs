@@ -26,10 +26,13 @@ namespace UnityEngine
 
         public override string ToString() => name;
 
+        /// <summary>The object itself, or the one a component is on.</summary>
+        static GameObject GameObjectOf(Object o) => (o as GameObject) ?? (o as Component)?.gameObject;
+
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             T copy = Instantiate(original);
-            Transform t = ((copy as GameObject) ?? ((Component)(Object)copy).gameObject).transform;
+            Transform t = GameObjectOf(copy).transform;
             t.position = position;
             t.rotation = rotation;
             return copy;
@@ -40,7 +43,7 @@ namespace UnityEngine
         /// </summary>
         public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject source = (original as GameObject) ?? ((Component)(Object)original).gameObject;
+            GameObject source = GameObjectOf(original);
             var map = new Dictionary<Object, Object>();
             GameObject copy = Copy(source, null, map);
             foreach (Object o in map.Values)
@@ -102,15 +105,14 @@ namespace UnityEngine
         /// </summary>
         public static void Destroy(Object obj)
         {
-            GameObject go = (obj as GameObject) ?? (obj as Component)?.gameObject;
+            GameObject go = GameObjectOf(obj);
             if (go is not null)
                 Engine.destroyQueue.Add(go);
         }
 
         public static void DontDestroyOnLoad(Object obj)
         {
-            GameObject go = (obj as GameObject) ?? ((Component)obj).gameObject;
-            go.transform.root.gameObject.kept = true;
+            GameObjectOf(obj).transform.root.gameObject.kept = true;
         }
 
         public static Object FindObjectOfType(Type type)
