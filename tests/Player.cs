@@ -21,7 +21,7 @@ static class Player
     /// <summary>A fresh persistent-data folder, with these saved PlayerPrefs.</summary>
     public static string NewData(string prefs = "{}")
     {
-        string dir = Path.Combine(Path.GetTempPath(), "hexfit-test-" + Guid.NewGuid().ToString("N"));
+        string dir = Path.Combine(Path.GetTempPath(), "hex-puzzle-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "playerprefs.json"), prefs);
         return dir;

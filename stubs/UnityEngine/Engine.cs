@@ -165,7 +165,7 @@ namespace UnityEngine
             get
             {
                 string path = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
-                    ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "HexFit");
+                    ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "hex-puzzle");
                 Directory.CreateDirectory(path);
                 return path;
             }
