@@ -260,6 +260,6 @@ public class CrossPromotion
 		if (advertisement == null)
 			return;
 		
-		NativeBridge.instance.OpenAppInStore(advertisement.androidPackageName);
+		NativeBridge.instance.OpenAppInStore(Application.platform == RuntimePlatform.IPhonePlayer ? advertisement.iOSAppID : advertisement.androidPackageName);
 	}
 }

@@ -132,15 +132,16 @@ public class GDTAd
 	
 	/// <summary>
 	/// Native code can only call back into static methods marked this way, so the callback reaches
-	/// the stored delegate through Instance. The delegate is read when the queued action runs on
-	/// the main thread, not when native code calls.
+	/// the stored delegate through Instance. The delegate is read when native code calls, and the
+	/// queued action runs it on the main thread.
 	/// </summary>
 	[MonoPInvokeCallback(typeof(RequestAdDelegate))]
 	static void RequestAdFinish(int errorCode)
 	{
-		if(Instance.reqAdDelegate != null) 
+		RequestAdDelegate callback = Instance.reqAdDelegate;
+		if(callback != null) 
 			UnityMainThreadDispatcher.Instance().Enqueue(() => 
-				Instance.reqAdDelegate(errorCode));
+				callback(errorCode));
 	}
 
 	public void ShowInterstital(AdCloseDelegate callback = null)
@@ -152,9 +153,10 @@ public class GDTAd
 	[MonoPInvokeCallback(typeof(AdCloseDelegate))]
 	static void AdCloseCallback()
 	{
-		if(Instance.adCloseDelegate != null) 
+		AdCloseDelegate callback = Instance.adCloseDelegate;
+		if(callback != null) 
 			UnityMainThreadDispatcher.Instance().Enqueue(() => 
-				Instance.adCloseDelegate());
+				callback());
 	}
 	
 	public bool IsInterstialShowable()

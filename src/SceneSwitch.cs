@@ -77,7 +77,7 @@ public class SceneSwitch : MonoBehaviour
 	{
 		GameObject levelPanel = Instantiate(m_LevelPanelPrefab);
 		levelPanel.transform.SetParent(m_RootCanvas.transform, false);
-		SwitchScene(m_currentPanel, levelPanel, true);
+		SwitchScene(m_currentPanel, levelPanel, false);
 	}
 
 	public void GotoNextLevel ()
@@ -96,11 +96,11 @@ public class SceneSwitch : MonoBehaviour
         // direction true it starts at x = 1080.
         rtto.anchoredPosition = new Vector2(direction ? width : -width, 0);
 
-        // The old panel is destroyed and the current panel replaced only after the 0.3 s tween
-        // ends. A switch started during a slide still uses the old panel.
+        // The new panel is current at once, so a switch started during a slide slides it away; the
+        // old panel is destroyed after the 0.3 s tween ends.
+        m_currentPanel = toPanel;
         rtfrom.DOAnchorPosX((direction ? -width : width), 0.3f).SetEase(Ease.OutExpo).OnComplete(()=>{
             Destroy(fromPanel);
-            m_currentPanel = toPanel;
         });
 
         rtto.DOAnchorPosX(0, 0.3f).SetEase(Ease.OutExpo);

@@ -37,11 +37,14 @@ public class GameTests
         Assert.DoesNotContain("Canvas/Home(Clone)", Shows(output)[1]);
         Assert.Contains("Canvas/Level(Clone)", Shows(output)[2]);
 
-        string[] again = Shows(Run(data, "show; toggle Sound; wait 0.1; show"));
+        string[] again = Shows(Run(data, "show; toggle Sound; wait 0.1; show; click Classic; click Back; wait 0.5; show"));
         Assert.Contains("Sound [on] RGBA(0.780", again[0]);
         Assert.DoesNotContain("playing music", again[0]);
         Assert.Contains("Sound [off] RGBA(1.000", again[1]);
         Assert.Contains("playing music", again[1]);
+        // Back pressed while the level list still slides in: only the new home panel stays.
+        Assert.Contains("Canvas/Home(Clone)", again[2]);
+        Assert.DoesNotContain("Canvas/Level(Clone)", again[2]);
     }
 
     [Fact]
@@ -204,7 +207,7 @@ public class GameTests
         string output = Run(data, "wait 1; key S; show");
         Assert.Contains("GUI: 16.7 ms (60 fps)", output);
         Assert.Contains("Main Camera size 6.4", output);
-        string shot = Directory.GetFiles(Path.Combine(data, "~/Documents/screenshot"), "*.png").Single();
+        string shot = Directory.GetFiles(Path.Combine(data, "Documents/screenshot"), "*.png").Single();
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(shot).Take(4));
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Runtime.InteropServices;
 using System.Threading;
 using HexFit;
 using NorleTro.SceneTransition;
@@ -189,6 +190,32 @@ public class PartsTests
         Assert.False(GameManager.instance.adEnabled);
     }
 
+    [DllImport("libc")]
+    static extern int dup(int fd);
+
+    [DllImport("libc")]
+    static extern int dup2(int fd, int fd2);
+
+    /// <summary>What the phone's native stand-in prints to standard output during this call.</summary>
+    static string NativeOutput(Action call)
+    {
+        string file = Path.Combine(Player.NewData(), "native.txt");
+        using (FileStream stream = File.Create(file))
+        {
+            int saved = dup(1);
+            dup2((int)stream.SafeFileHandle.DangerousGetHandle(), 1);
+            try
+            {
+                call();
+            }
+            finally
+            {
+                dup2(saved, 1);
+            }
+        }
+        return File.ReadAllText(file);
+    }
+
     static int? Request()
     {
         int? result = null;
@@ -222,8 +249,8 @@ public class PartsTests
         CrossPromotion.instance.ShowAd();
         var shown = (CrossPromotionController)UnityEngine.Object.FindObjectOfType(typeof(CrossPromotionController));
         Assert.Equal(4, shown.promotionImage.sprite.texture.width);
-        CrossPromotion.instance.OpenAppStore();
-        shown.OnCloseButtonClicked();
+        // The image opens the store page of the app that the config chose.
+        Assert.Contains("native: open com.example.promotedgame in the app store", NativeOutput(shown.OnImageClicked));
         Engine.Frame();
         Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(CrossPromotionController)));
         server.Stop();

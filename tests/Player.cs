@@ -39,6 +39,7 @@ static class Player
             UseShellExecute = false,
         };
         start.Environment["PERSISTENT_DATA_PATH"] = data;
+        start.Environment["HOME"] = data;
         start.Environment["LANG"] = lang;
         start.Environment.Remove("LC_ALL");
         using Process game = Process.Start(start);

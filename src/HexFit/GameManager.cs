@@ -109,6 +109,7 @@ namespace HexFit
             else if(s_instance != this)
             {
                 Destroy(gameObject);
+                return;
             }
             DontDestroyOnLoad(gameObject);
             float orthographicSize = Camera.main.orthographicSize;
@@ -210,7 +211,9 @@ namespace HexFit
             if(Input.GetKeyDown(KeyCode.S))
             {
                 Debug.Log(Application.dataPath);
-                string imagePath = "~/Documents/screenshot/" + System.DateTime.Now.ToString("HH_mm_ss") + ".png";
+                string folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + "/Documents/screenshot/";
+                System.IO.Directory.CreateDirectory(folder);
+                string imagePath = folder + System.DateTime.Now.ToString("HH_mm_ss") + ".png";
                 ScreenCapture.CaptureScreenshot(imagePath, scale);
             }
         }

@@ -101,13 +101,15 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Takes effect at the end of the frame.
+        /// Takes effect at the end of the frame; an asset such as a texture or sprite goes at once.
         /// </summary>
         public static void Destroy(Object obj)
         {
             GameObject go = GameObjectOf(obj);
             if (go is not null)
                 Engine.destroyQueue.Add(go);
+            else if (obj is not null)
+                obj.destroyed = true;
         }
 
         public static void DontDestroyOnLoad(Object obj)
