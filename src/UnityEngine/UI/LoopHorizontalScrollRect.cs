@@ -30,10 +30,10 @@ namespace UnityEngine.UI
 
             directionSign = 1;
             // content anchore min and max should be (0,0) or (0,1)
-            GridLayoutGroup grit = content.GetComponent<GridLayoutGroup>();
+            GridLayoutGroup layout = content.GetComponent<GridLayoutGroup>();
             // Only a fixed row count fits a horizontal loop, since columns are added and removed
             // whole.
-            if (grit != null && grit.constraint != GridLayoutGroup.Constraint.FixedRowCount)
+            if (layout != null && layout.constraint != GridLayoutGroup.Constraint.FixedRowCount)
                 Debug.LogError("[LoopHorizontalScrollRect] unsupported GridLayoutGroup constraint");
         }
 
