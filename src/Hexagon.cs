@@ -85,7 +85,7 @@ public struct Hex
     public static int Length(Hex hex)
     {
         // Half the sum of absolute components. (2,-1,-1) has length 4/2 = 2.
-        return (int)((Math.Abs(hex.q) + Math.Abs(hex.r) + Math.Abs(hex.s)) / 2);
+        return (Math.Abs(hex.q) + Math.Abs(hex.r) + Math.Abs(hex.s)) / 2;
     }
 
     public static int Distance(Hex a, Hex b)

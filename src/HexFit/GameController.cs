@@ -107,7 +107,7 @@ namespace HexFit
             if (PlayerPrefs.GetInt(GameConsts.TUTORIAL_KEY, 0) == 0)
             {
 
-                GameObject panel = GameObject.Instantiate(tutorialPanelPrefab) as GameObject;
+                GameObject panel = GameObject.Instantiate(tutorialPanelPrefab);
                 panel.transform.SetParent(transform.parent, false);
 
                 panel.GetComponent<TutorialContorller>().tutorialClosedAction = () =>
@@ -176,7 +176,7 @@ namespace HexFit
                     Point pixel = Layout.HexToPixel(hexLayout, hex);
 
                     Vector3 hexPos = new Vector3((float)pixel.x, (float)pixel.y, -1f);
-                    GameObject hexObj = Instantiate(hexPrefabs[0], hexPos, Quaternion.identity) as GameObject;
+                    GameObject hexObj = Instantiate(hexPrefabs[0], hexPos, Quaternion.identity);
                     hexObj.name = string.Format("Hex({0},{1})", index.x, index.y);
                     hexObj.transform.SetParent(boardT);
 
@@ -201,7 +201,7 @@ namespace HexFit
                     Point pixel1 = Layout.HexToPixel(hexLayout, hex);
 
                     Vector3 hexPos = new Vector3((float)pixel1.x, (float)pixel1.y, -2f);
-                    GameObject hexObj = Instantiate(hexPrefabs[shape.type], hexPos, Quaternion.identity) as GameObject;
+                    GameObject hexObj = Instantiate(hexPrefabs[shape.type], hexPos, Quaternion.identity);
                     hexObj.name = string.Format("Hex({0},{1})", index.x, index.y);
 
                     HexObject ho = new HexObject(hexObj);
