@@ -198,9 +198,9 @@ namespace HexFit
                 foreach (Index index in shape.indices)
                 {
                     Hex hex = new Hex(index.x, index.y, -index.x - index.y);
-                    Point pixel1 = Layout.HexToPixel(hexLayout, hex);
+                    Point pixel = Layout.HexToPixel(hexLayout, hex);
 
-                    Vector3 hexPos = new Vector3((float)pixel1.x, (float)pixel1.y, -2f);
+                    Vector3 hexPos = new Vector3((float)pixel.x, (float)pixel.y, -2f);
                     GameObject hexObj = Instantiate(hexPrefabs[shape.type], hexPos, Quaternion.identity);
                     hexObj.name = string.Format("Hex({0},{1})", index.x, index.y);
 
