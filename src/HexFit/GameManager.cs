@@ -115,11 +115,11 @@ namespace HexFit
             float orthographicSize = Camera.main.orthographicSize;
             float cellSize = 0.665f;
             float side = cellSize * 0.5f;
-            // Counts how many hex cells of size 0.665 fit across the camera height after margins;
-            // each column adds 1.5 half-widths plus half a width at the end. With orthographic
-            // size 5: (10 - 1.7 - 0.166) / 0.499 gives 16.
-            float colNumber = Mathf.FloorToInt((orthographicSize * 2 - m_Margin * 2 - 0.5f * side) / (1.5f * side));
-            float remainSpace = orthographicSize * 2 - m_Margin * 2 - (1.5f * colNumber * side + 0.5f * side);
+            // Counts how many hex rows of height 0.665 fit in the camera height after margins;
+            // each row adds 1.5 × side, and the top row's point another 0.5 × side. With
+            // orthographic size 5: (10 - 1.7 - 0.166) / 0.499 gives 16.
+            float rowNumber = Mathf.FloorToInt((orthographicSize * 2 - m_Margin * 2 - 0.5f * side) / (1.5f * side));
+            float remainSpace = orthographicSize * 2 - m_Margin * 2 - (1.5f * rowNumber * side + 0.5f * side);
             // The leftover space is split evenly onto both sides, which centres the grid.
             m_Margin = m_Margin + remainSpace * 0.5f;
 
