@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 using static Player;
 
-/// <summary>The jobs that the running game does, played through example/ with typed input.</summary>
+/// <summary>What the running game does, played through example/ with typed input.</summary>
 public class GameTests
 {
     [Fact]

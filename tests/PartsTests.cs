@@ -15,7 +15,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Public calls that nothing in the game makes, and the rules the jobs rest on, through a caller's
+/// Public calls that nothing in the game makes, and the rules the game rests on, through a caller's
 /// own code inside this process.
 /// </summary>
 public class PartsTests
